@@ -62,8 +62,10 @@ public class EntryBarrier : CharacterDetector
         if (isSwimming && collider.CompareTag("Player"))
         {
             var playerCharacter = collider.gameObject.GetComponent<Character>();
+            var type = collider.GetComponent<CharacterClass>();
 
-            if (playerCharacter != null)
+            // Only the allowed animal had its speed lowered on the way in.
+            if (playerCharacter != null && type != null && type.type == allowedType)
             {
                 playerCharacter._animator.SetBool("Swimming", false);
                 playerCharacter.FindAbility<CharacterHorizontalMovement>().WalkSpeed = originalMovementSpeed;
