@@ -58,8 +58,8 @@ public class JobTests
         Assert.Equal(("off", "16.00", "yes", "1.00", "closed"), (state["wall"], state["x"], state["frozen"], state["open"], state["door"]));
         state = Do("wait 1.5");
         Assert.Equal(("15.20", "no", "0.00", "open"), (state["x"], state["frozen"], state["open"], state["door"]));
-        // Once only.
-        Assert.Equal("no", Do("press up")["frozen"]);
+        // Once only, even after leaving and coming back.
+        Assert.Equal("no", Do("hold left 0.5", "hold right 0.5", "press up")["frozen"]);
     }
 
     [Fact]
