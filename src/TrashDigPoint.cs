@@ -10,8 +10,8 @@ public class TrashDigPoint : CharacterDetector
 {
     public AnimalType interactiveType = AnimalType.Raccoon;
     /// <summary>
-    /// True only while a matching animal is inside the trigger. Player stays set after exit, so the
-    /// check here is the real gate.
+    /// True only while a matching animal is inside the trigger, until it digs. Player stays set after
+    /// exit, so the check here is the real gate.
     /// </summary>
     private bool isActive;
     private Character player;
@@ -24,13 +24,14 @@ public class TrashDigPoint : CharacterDetector
     {
         if (player != null)
         {
-            if (isActive)
+            if (isActive && !looted)
             {
                 if (Keyboard.current?.upArrowKey.wasPressedThisFrame == true ||
                     Gamepad.current?.aButton.wasPressedThisFrame == true)
                 {
-                    // Nothing blocks pressing again during the 1 second wait, so each press queues
-                    // another SpawnPrize.
+                    // Cleared so that pressing again during the 1 second wait queues no second
+                    // SpawnPrize.
+                    isActive = false;
                     player.Freeze();
 
                     // Teleport the player to the center of the game object
@@ -43,8 +44,7 @@ public class TrashDigPoint : CharacterDetector
                         particleInstance.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
                     }
 
-                    // The looted flag inside SpawnPrize keeps the prize from activating twice, but
-                    // the freeze and animation are still reset every call.
+                    // The looted flag inside SpawnPrize keeps the prize from activating twice.
                     Invoke("SpawnPrize", 1f);
                 }
             }
@@ -78,7 +78,8 @@ public class TrashDigPoint : CharacterDetector
 
     protected override void OnTriggerExit2D(Collider2D collider)
     {
-        isActive = false;
+        if (collider.CompareTag("Player"))
+            isActive = false;
     }
 
     /// <summary>

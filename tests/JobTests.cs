@@ -1,4 +1,3 @@
-using UnityEngine;
 using Xunit;
 using static Play;
 
@@ -66,11 +65,12 @@ public class JobTests
     {
         var state = Do("send Animals UnlockSwitch 2", "press 3", "hold right 1.2", "press up");
         Assert.Equal(("10.00", "yes", "1.00", "1", "hidden"), (state["x"], state["frozen"], state["trash"], state["dust"], state["prize"]));
-        state = Do("wait 1.1");
-        Assert.Equal(("no", "0.00", "shown"), (state["frozen"], state["trash"], state["prize"]));
-        // The prize shows once only.
-        GameObject.Find("Prize").SetActive(false);
-        Assert.Equal("hidden", Do("press up", "wait 1.1")["prize"]);
+        // A press during the wait digs no second time.
+        state = Do("wait 0.5", "press up", "wait 0.6");
+        Assert.Equal(("no", "0.00", "shown", "1"), (state["frozen"], state["trash"], state["prize"], state["dust"]));
+        // The bin is dug once only, also after leaving and coming back.
+        state = Do("hold left 0.5", "hold right 0.5", "press up");
+        Assert.Equal(("10.00", "no", "1"), (state["x"], state["frozen"], state["dust"]));
     }
 
     [Fact]
