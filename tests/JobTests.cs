@@ -79,6 +79,8 @@ public class JobTests
         Assert.Equal(("Theme", "yes"), (Level.Values()["music"], Level.Values()["playing"]));
         Assert.Equal("Chase", Do("send Music Next")["music"]);
         Assert.Equal("Finale", Do("wait 4.5")["music"]);
+        // Next just before the end: the old track ending during the fade skips no track.
+        Assert.Equal("Theme", Do("wait 3.1", "send Music Next", "wait 1")["music"]);
     }
 
     [Fact]

@@ -124,6 +124,8 @@ namespace MusicPlayerManager
         
         private void OnEnable()
         {
+            // A copy destroyed in Awake is still enabled once; it has no sources and must not play.
+            if (Instance != this) return;
             // Subscribed here and removed in OnDisable, so re-enabling never adds a second
             // handler.
             SceneManager.sceneLoaded += HandleSceneLoaded;
@@ -270,6 +272,9 @@ namespace MusicPlayerManager
             // switching from pause is a hard cut.
             if (allowCrossfade && active != null && active.isPlaying && crossfadeSeconds > 0f)
             {
+                // The old track ending mid-fade must not advance the playlist; the fade restarts
+                // the watcher once the new track is in.
+                if (endWatch != null) StopCoroutine(endWatch);
                 xfade = StartCoroutine(CrossfadeTo(candidateClip));
                 return;
             }
@@ -328,6 +333,7 @@ namespace MusicPlayerManager
         
         private IEnumerator EndWatcher()
         {
+            bool started = false;
             while (true)
             {
                 // Exit without raising onStopped when nothing is loaded.
@@ -335,10 +341,11 @@ namespace MusicPlayerManager
                 // Keep polling while paused so a paused source, which reports isPlaying false, is
                 // not mistaken for a finished track.
                 if (paused) { yield return null; continue; }
-                // A stopped source still at position zero counts as not yet started, so the
-                // watcher keeps waiting; the track counts as finished only when playback has
-                // stopped with time past zero.
-                if (!active.isPlaying && active.time > 0f) break;
+                // A source not yet seen playing counts as not yet started, so the watcher keeps
+                // waiting; the track counts as finished when playback seen running has stopped.
+                // A source that played to the end is back at time zero, so its time is not read.
+                if (active.isPlaying) started = true;
+                else if (started) break;
                 yield return null;
             }
             onStopped?.Invoke();
