@@ -43,10 +43,11 @@ public class DialogPopup : CharacterDetector
     }
 
     /// <summary>
-    /// Any collider leaving hides the box, not just the player.
+    /// The player leaving hides the box.
     /// </summary>
     protected override void OnTriggerExit2D(Collider2D collider)
     {
-        dialogBox.SetActive(false);
+        if (collider.CompareTag("Player"))
+            dialogBox.SetActive(false);
     }
 }

@@ -85,7 +85,8 @@ public class OpenDoor : CharacterDetector
 
     protected override void OnTriggerExit2D(Collider2D collider)
     {
-        isActive = false;
+        if (collider.CompareTag("Player"))
+            isActive = false;
     }
 
     void Awake()

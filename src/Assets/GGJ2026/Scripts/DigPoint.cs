@@ -58,8 +58,9 @@ namespace Assets.GGJ2026.Scripts
 
         protected override void OnTriggerExit2D(Collider2D collider)
         {
-            // Any collider leaving clears isActive, not only the player's.
-            isActive = false;
+            // Only the player leaving clears isActive, as only the player sets it.
+            if (collider.CompareTag("Player"))
+                isActive = false;
         }
     }
 }

@@ -42,8 +42,9 @@ namespace Assets.GGJ2026.Scripts
 
         protected override void OnTriggerExit2D(Collider2D collider)
         {
-            // Any collider leaving disables the exit.
-            isActive = false;
+            // The player leaving disables the exit.
+            if (collider.CompareTag("Player"))
+                isActive = false;
         }
     }
 }
