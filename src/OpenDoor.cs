@@ -26,12 +26,12 @@ public class OpenDoor : CharacterDetector
             if (Keyboard.current?.upArrowKey.wasPressedThisFrame == true ||
                 Gamepad.current?.aButton.wasPressedThisFrame == true)
             {
-                StartCoroutine(DoTheStuff());
+                StartCoroutine(Open());
             }
         }
     }
 
-    public IEnumerator DoTheStuff()
+    public IEnumerator Open()
     {
         opened = true;
         isActive = false;
@@ -52,10 +52,10 @@ public class OpenDoor : CharacterDetector
 
         yield return new WaitForSeconds(1.5f);
 
-        Hodor();
+        FinishOpening();
     }
 
-    void Hodor()
+    void FinishOpening()
     {
         doorAnimator.SetTrigger("Open");
         player.UnFreeze();
