@@ -20,8 +20,8 @@ public class EntryBarrier : CharacterDetector
         if (collider.CompareTag("Player"))
         {
             var player = collider.gameObject;
-            var type = collider.GetComponent<CharacterClass>();
-            if (type == null || type.type != allowedType)
+            var playerClass = collider.GetComponent<CharacterClass>();
+            if (playerClass == null || playerClass.type != allowedType)
             {
                 // The player's x against the barrier's centre picks the side. For example, if the
                 // player is at x=3 and the barrier at x=5, leftRespawn is used.
@@ -37,11 +37,11 @@ public class EntryBarrier : CharacterDetector
             {
                 if (isSwimming)
                 {
-                    var ai = collider.gameObject.GetComponent<Character>();
-                    if (ai != null)
+                    var character = collider.gameObject.GetComponent<Character>();
+                    if (character != null)
                     {
-                        ai._animator.SetBool("Swimming", true);
-                        var horizontalMovement = ai.FindAbility<CharacterHorizontalMovement>();
+                        character._animator.SetBool("Swimming", true);
+                        var horizontalMovement = character.FindAbility<CharacterHorizontalMovement>();
                         // The speed is saved here and restored on exit. For example, a walk speed
                         // of 8 becomes 2 while swimming.
                         originalMovementSpeed = horizontalMovement.WalkSpeed;
@@ -62,10 +62,10 @@ public class EntryBarrier : CharacterDetector
         if (isSwimming && collider.CompareTag("Player"))
         {
             var playerCharacter = collider.gameObject.GetComponent<Character>();
-            var type = collider.GetComponent<CharacterClass>();
+            var playerClass = collider.GetComponent<CharacterClass>();
 
             // Only the allowed animal had its speed lowered on the way in.
-            if (playerCharacter != null && type != null && type.type == allowedType)
+            if (playerCharacter != null && playerClass != null && playerClass.type == allowedType)
             {
                 playerCharacter._animator.SetBool("Swimming", false);
                 playerCharacter.FindAbility<CharacterHorizontalMovement>().WalkSpeed = originalMovementSpeed;

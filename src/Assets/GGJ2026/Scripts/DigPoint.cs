@@ -48,8 +48,8 @@ namespace Assets.GGJ2026.Scripts
             {
                 // Stored for any tagged player, but only the matching animal kind sets isActive.
                 player = collider.gameObject.GetComponent<Character>();
-                var p = collider.GetComponent<CharacterClass>();
-                if (p != null && p.type == interactiveType)
+                var playerClass = collider.GetComponent<CharacterClass>();
+                if (playerClass != null && playerClass.type == interactiveType)
                 {                
                     isActive = true;
                 }

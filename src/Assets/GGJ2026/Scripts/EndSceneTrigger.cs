@@ -30,10 +30,10 @@ namespace Assets.GGJ2026.Scripts
         {
             if (collider.CompareTag("Player"))
             {
-                var p = collider.GetComponent<CharacterClass>();
-                // Parsed as (p != null && p.type == allowedType) || AllowAnyType, so AllowAnyType
-                // opens the exit even without a CharacterClass.
-                if (p != null && p.type == allowedType || AllowAnyType)
+                var playerClass = collider.GetComponent<CharacterClass>();
+                // Parsed as (playerClass != null && playerClass.type == allowedType) || AllowAnyType,
+                // so AllowAnyType opens the exit even without a CharacterClass.
+                if (playerClass != null && playerClass.type == allowedType || AllowAnyType)
                 {
                     isActive = true;
                 }
