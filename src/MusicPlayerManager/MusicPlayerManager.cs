@@ -262,8 +262,8 @@ namespace MusicPlayerManager
         {
             if (tracks == null || tracks.Count == 0) return;
             if (index < 0 || index >= tracks.Count) return;
-            AudioClip candidateClip = tracks[index];
-            if (candidateClip == null) return;
+            AudioClip clip = tracks[index];
+            if (clip == null) return;
             current = index;
             // Cancel a running fade first; its half-lerped volumes are reset by ApplyVolume or
             // overwritten by the new fade.
@@ -275,16 +275,16 @@ namespace MusicPlayerManager
                 // The old track ending mid-fade must not advance the playlist; the fade restarts
                 // the watcher once the new track is in.
                 if (endWatch != null) StopCoroutine(endWatch);
-                xfade = StartCoroutine(CrossfadeTo(candidateClip));
+                xfade = StartCoroutine(CrossfadeTo(clip));
                 return;
             }
             active.Stop();
-            active.clip = candidateClip;
+            active.clip = clip;
             active.time = 0f;
             ApplyVolume();
             active.Play();
             paused = false;
-            onTrackStarted?.Invoke(candidateClip);
+            onTrackStarted?.Invoke(clip);
             WatchEnd();
         }
         
@@ -307,9 +307,9 @@ namespace MusicPlayerManager
             {
                 // Unscaled time keeps the fade running when Time.timeScale is 0.
                 timer += Time.unscaledDeltaTime;
-                float percentage = Mathf.Clamp01(timer / duration);
-                idle.volume = Mathf.Lerp(0f, start, percentage);
-                active.volume = Mathf.Lerp(start, 0f, percentage);
+                float progress = Mathf.Clamp01(timer / duration);
+                idle.volume = Mathf.Lerp(0f, start, progress);
+                active.volume = Mathf.Lerp(start, 0f, progress);
                 yield return null;
             }
             active.Stop();
