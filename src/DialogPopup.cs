@@ -33,11 +33,11 @@ public class DialogPopup : CharacterDetector
         {
             var playerClass = collider.GetComponent<CharacterClass>();
             // Find returns the first match, so only the first dialog per type is ever used.
-            var dialog = dialogs.Find(d => d.type == playerClass.type)?.text;
-            if (dialog != null)
+            var text = dialogs.Find(d => d.type == playerClass.type)?.text;
+            if (text != null)
             {
                 dialogBox.SetActive(true);
-                dialogText.text = dialog;
+                dialogText.text = text;
             }
         }
     }
